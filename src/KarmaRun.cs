@@ -10,8 +10,8 @@ namespace KarmaClimb
 {
     internal static class KarmaRun
     {
-        // Mithrix, Voidling, False Son and Solus Wing, every phase.
-        private static readonly string[] FinalBossBodyPrefixes = { "Brother", "MiniVoidRaidCrabBody", "VoidRaidCrabBody", "FalseSonBoss", "SolusWing" };
+        // Voidling, False Son and Solus Wing, every phase; Mithrix is told by BrotherKarmaUtils.
+        private static readonly string[] FinalBossBodyPrefixes = { "MiniVoidRaidCrabBody", "VoidRaidCrabBody", "FalseSonBoss", "SolusWing" };
 
         internal static int Level { get; private set; }
 
@@ -25,7 +25,7 @@ namespace KarmaClimb
 
         internal static bool IsFinalBoss(CharacterBody body)
         {
-            return body && FinalBossBodyPrefixes.Any(prefix => body.name.StartsWith(prefix));
+            return BrotherKarmaUtils.IsBrother(body) || (body && FinalBossBodyPrefixes.Any(prefix => body.name.StartsWith(prefix)));
         }
     }
 }

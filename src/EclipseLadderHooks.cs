@@ -19,7 +19,7 @@ namespace KarmaClimb
         /// </summary>
         internal static void Init()
         {
-            EclipseRun.maxEclipseLevel = 16;
+            EclipseRun.maxEclipseLevel = KarmaClimbLadder.MaxLevel;
             On.RoR2.EclipseRun.GetEclipseDifficultyIndex += (orig, eclipseLevel) =>
                 KarmaClimbDifficulties.TryGetDifficultyIndex(eclipseLevel, out var mapped) ? mapped : orig(eclipseLevel);
             On.RoR2.EclipseRun.GetEclipseLevelFromRuleBook += (orig, ruleBook) =>

@@ -45,7 +45,7 @@ namespace KarmaClimb
             foreach (EclipseDifficultyMedalDisplay cell in cells)
             {
                 Transform parent = cell.transform.parent;
-                bool badgeRow = parent && parent.name == "KarmaBadgeRow";
+                bool badgeRow = parent && parent.name == EclipseMenuKarmaPanel.BadgeRowName;
                 if (!badgeRow)
                 {
                     cell.Refresh();
@@ -81,7 +81,7 @@ namespace KarmaClimb
             Transform secondRow = CreateSecondRow(template.transform.parent);
 
             int created = 0;
-            for (int level = 9; level <= KarmaClimbLadder.MaxLevel; level++)
+            for (int level = KarmaClimbLadder.VanillaMaxLevel + 1; level <= KarmaClimbLadder.MaxLevel; level++)
             {
                 Sprite active = KarmaClimbMedalArt.Active(level);
                 Sprite inactive = KarmaClimbMedalArt.Inactive(level);

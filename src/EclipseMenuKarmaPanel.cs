@@ -84,9 +84,9 @@ namespace KarmaClimb
 
             // The heading and hint clone the chooser's own name and description text, so they
             // share its font and style; a missing template only drops that line.
-            AddText(controller.eclipseDifficultyName, box.transform, "KarmaHeading", "KARMACLIMB_MENU_KARMA_HEADING");
+            AddText(controller.eclipseDifficultyName, box.transform, "KarmaHeading", KarmaDescriptions.HeadingToken);
             AddBadgeRow(box.transform, medalTemplate);
-            AddText(controller.eclipseDifficultyDescription, box.transform, "KarmaHint", "KARMACLIMB_MENU_KARMA_HINT", true);
+            AddText(controller.eclipseDifficultyDescription, box.transform, "KarmaHint", KarmaDescriptions.HintToken, true);
 
             KarmaPanelPlacer placer = box.AddComponent<KarmaPanelPlacer>();
             placer.anchor = paragraph;
@@ -193,7 +193,7 @@ namespace KarmaClimb
             rowLayout.preferredHeight = height;
 
             // The badges are plain copies of the medal; its driver is removed.
-            for (int level = 1; level <= 8; level++)
+            for (int level = 1; level <= KarmaClimbLadder.AddedLevelCount; level++)
             {
                 // Instantiate copies the template's active state, so a hidden medal template would
                 // give hidden badges without the SetActive call.
